@@ -67,7 +67,10 @@ public class SetupTests {
     Frames(scene, 60);
     Assert.Equal("PressA", Shown(scene.Message));
     Assert.Equal(2, scene.BoundsBox.transform.localScale.x);
-    Press(scene, "Cancel");
+    // The Oculus button counts in the frame after it is let go.
+    OVRInput.Set(OVRInput.Button.Two, true);
+    scene.Frame();
+    OVRInput.Set(OVRInput.Button.Two, false);
     Frames(scene, 110);
     Assert.Equal("WalkCarefully", Shown(scene.Message));
     Assert.False(scene.BoundsBox.activeSelf);
@@ -89,6 +92,13 @@ public class SetupTests {
     Assert.False(scene.BoundsBox.activeSelf);
     Press(scene, "ShowBoundary");
     Assert.Equal(0.25, scene.Bounds.BoundsX.color.a, 3);
+    scene.Frame();
+    Assert.False(scene.BoundsBox.activeSelf);
+    // The Oculus shoulder button forces it while held.
+    OVRInput.Set(OVRInput.Button.PrimaryShoulder, true);
+    Frames(scene, 2);
+    OVRInput.Set(OVRInput.Button.PrimaryShoulder, false);
+    Assert.True(scene.BoundsBox.activeSelf);
     scene.Bounds.BoundsMinAlpha = 0.5f;
     scene.Frame();
     Assert.True(scene.BoundsBox.activeSelf);
