@@ -31,12 +31,12 @@ public static class Host {
   }
 
   // The intro runs on the wall clock.
-  public static void Until(Scene scene, DateTime time) {
+  public static void Until(DateTime time, params Scene[] scenes) {
     while (DateTime.Now < time) {
-      scene.Frame();
+      Array.ForEach(scenes, scene => scene.Frame());
       Thread.Sleep(20);
     }
-    scene.Frame();
+    Array.ForEach(scenes, scene => scene.Frame());
   }
 
   public static string Shown(SimpleMessageController message) {

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 using static Host;
@@ -15,13 +14,7 @@ public class InRoom {
   public readonly Scene Skipped = Saved(true);
 
   public InRoom() {
-    Scene[] scenes = { this.Walking, this.Walls, this.Aids, this.Skipped };
-    DateTime end = DateTime.Now.AddSeconds(6.5);
-    while (DateTime.Now < end) {
-      Array.ForEach(scenes, scene => scene.Frame());
-      Thread.Sleep(20);
-    }
-    Array.ForEach(scenes, scene => Frames(scene, 2));
+    Until(DateTime.Now.AddSeconds(6.5), this.Walking, this.Walls, this.Aids, this.Skipped);
   }
 }
 
@@ -45,17 +38,17 @@ public class PlayTests : IClassFixture<InRoom> {
         scene.Frame();
       }
       DateTime notice = DateTime.Now;
-      Until(scene, notice.AddSeconds(1.8));
+      Until(notice.AddSeconds(1.8), scene);
       Assert.DoesNotContain("Breaker", output.ToString());
-      Until(scene, notice.AddSeconds(2.1));
+      Until(notice.AddSeconds(2.1), scene);
       Assert.Contains("sound: Breaker", output.ToString());
       Assert.True(scene.Movement.SetupArea.activeSelf);
-      Until(scene, notice.AddSeconds(2.4));
+      Until(notice.AddSeconds(2.4), scene);
       Assert.False(scene.Movement.SetupArea.activeSelf);
       Assert.Equal(0, scene.Bounds.BoundsMaxAlpha);
-      Until(scene, notice.AddSeconds(6.0));
+      Until(notice.AddSeconds(6.0), scene);
       Assert.Equal(60, scene.CameraPos.position.z);
-      Until(scene, notice.AddSeconds(6.4));
+      Until(notice.AddSeconds(6.4), scene);
       Frames(scene, 5);
       Assert.Equal(0, scene.CameraPos.position.z);
       Assert.Equal(1, scene.Bounds.BoundsMaxAlpha);
