@@ -52,6 +52,8 @@ public class BoundsController : MonoBehaviour
       if (this.Load()) {
         if (this.SkipSetup) {
           this.state = State.Done;
+          // Nothing is shown yet, so MainGameController gets "BoundsDone" at once.
+          this.Message.ShowMessage(null, this.MainGameController.GetComponent<SimpleMessageController.ISimpleMessageNotify>(), "BoundsDone");
         } else {
           this.state = State.ReturnVisit;
           this.Message.ShowMessage(this.TexturePressA);

@@ -79,11 +79,6 @@ public class MovementController : MonoBehaviour, SimpleMessageController.ISimple
     this.deltaPos = null;
     
     this.movementAssistMode = MovementAssists.None;
-    
-    // BoundsController sends no notice when it skips setup, so the intro starts here.
-    if (this.SkipSetup) {
-      this.OnMessageUpdated("BoundsDone");
-    }
   }
 
   private void Update() {

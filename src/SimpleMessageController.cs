@@ -105,7 +105,7 @@ public class SimpleMessageController : MonoBehaviour
     this.notifyState = notifyState;
     nextTexture = texture;
     // From any non-hidden state, including Shown, the current message fades out first; a null
-    // texture just hides it.
+    // texture just hides it, and with nothing shown notifies at once.
     if (state == State.Hidden)
     {
       if (texture != null)
@@ -114,8 +114,13 @@ public class SimpleMessageController : MonoBehaviour
         MessageMesh.material.color = new Color (1, 1, 1, 0);
         MessageMesh.enabled = true;
         state = State.Showing;
+      }else{
+        Notify();
       }
     }else{
+      // A flash holding at full opacity fades out from there, not from its hold timer.
+      if (state == State.Waiting)
+        fade = 1;
       state = State.Hiding;
     }
   }

@@ -12,9 +12,14 @@ public class InRoom {
   public readonly Scene Walls = Saved(true);
   public readonly Scene Aids = Saved(true);
   public readonly Scene Skipped = Saved(true);
+  public readonly Scene Unsaved;
 
   public InRoom() {
-    Until(DateTime.Now.AddSeconds(6.5), this.Walking, this.Walls, this.Aids, this.Skipped);
+    // Start reads the saved fence in a scene's first frame, so the file goes only after those.
+    Until(DateTime.Now, this.Walking, this.Walls, this.Aids, this.Skipped);
+    File.Delete(BoundsFile);
+    this.Unsaved = new Scene(true);
+    Until(DateTime.Now.AddSeconds(6.5), this.Walking, this.Walls, this.Aids, this.Skipped, this.Unsaved);
   }
 }
 
@@ -63,6 +68,9 @@ public class PlayTests : IClassFixture<InRoom> {
     Assert.Equal(0, this.room.Skipped.CameraPos.position.z);
     Assert.False(this.room.Skipped.Movement.SetupArea.activeSelf);
     Assert.Equal("off", Shown(this.room.Skipped.Message));
+    // With no saved fence, SkipSetup still walks one first.
+    Assert.Equal(60, this.room.Unsaved.CameraPos.position.z);
+    Assert.Equal("PleaseStand", Shown(this.room.Unsaved.Message));
   }
 
   [Fact]

@@ -117,6 +117,8 @@ public class SetupTests {
   [Fact]
   public void MessagesFadeSwapAndFlash() {
     Scene scene = Saved(true);
+    // Start's BoundsDone notice comes first.
+    scene.Frame();
     SimpleMessageController message = scene.Message;
     Listener listener = new Listener();
     message.ShowMessage(new Material("First"));
