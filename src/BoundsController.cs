@@ -66,13 +66,13 @@ public class BoundsController : MonoBehaviour
     
     private void Update() {
       Transform camera = this.Camera.GetComponent<Transform>();
-      float posx = this.ClampBoundsPosition(camera.transform.localPosition.x);
-      float posz = this.ClampBoundsPosition(camera.transform.localPosition.z);
+      float posx = this.ClampBoundsPosition(camera.localPosition.x);
+      float posz = this.ClampBoundsPosition(camera.localPosition.z);
       
       // Uses the unsnapped head position and the nearest of the four edge lines, e.g. x 0.8 with
       // maxX 1 gives 0.2.
-      float distance = Mathf.Min(Mathf.Abs(this.boundsMinX - camera.transform.localPosition.x), Mathf.Abs(this.boundsMaxX - camera.transform.localPosition.x),
-      Mathf.Abs(this.boundsMinZ - camera.transform.localPosition.z), Mathf.Abs(this.boundsMaxZ - camera.transform.localPosition.z));
+      float distance = Mathf.Min(Mathf.Abs(this.boundsMinX - camera.localPosition.x), Mathf.Abs(this.boundsMaxX - camera.localPosition.x),
+      Mathf.Abs(this.boundsMinZ - camera.localPosition.z), Mathf.Abs(this.boundsMaxZ - camera.localPosition.z));
     
       // Applied every frame in every state, so the height correction also holds during setup.
       this.CameraOffset.localPosition = this.controlHelper.GetFloorOffset(camera);

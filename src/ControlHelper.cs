@@ -17,7 +17,7 @@ public class ControlHelper {
       
       // Probe call: if OVRInput throws here, only Unity Input is used afterwards.
       try {
-        Vector2 v = OVRInput.Get(OVRInput.Axis2D.PrimaryThumbstick, OVRInput.Controller.Active);
+        OVRInput.Get(OVRInput.Axis2D.PrimaryThumbstick, OVRInput.Controller.Active);
         this.tryOculus = true;
       } catch { }
     }
