@@ -58,7 +58,7 @@ public class MovementController : MonoBehaviour, SimpleMessageController.ISimple
   Vector3 movementForward = new Vector3();
   Vector3 movementRight = new Vector3();
   Vector3 playerPos;
-  Vector3? deltaPos = null;
+  Vector3? lastHeadPos = null;
 
   int targetMovementAssist;
   int movementAssist;
@@ -76,7 +76,7 @@ public class MovementController : MonoBehaviour, SimpleMessageController.ISimple
     
     this.CameraPos.GetComponent<Transform>().position += this.setupPos;
     this.playerPos = new Vector3(0, 0, 0);
-    this.deltaPos = null;
+    this.lastHeadPos = null;
     
     this.movementAssistMode = MovementAssists.None;
   }
@@ -149,8 +149,8 @@ public class MovementController : MonoBehaviour, SimpleMessageController.ISimple
         this.reflectionsComplete = true;
     }
     
-    if (this.deltaPos == null) {
-      this.deltaPos = cameraTransform.localPosition;
+    if (this.lastHeadPos == null) {
+      this.lastHeadPos = cameraTransform.localPosition;
     }
     
     // Parse Player Movement
@@ -163,8 +163,7 @@ public class MovementController : MonoBehaviour, SimpleMessageController.ISimple
       this.SnapRotatingShade.SetActive(true);
       // Twenty physics steps: PingPong takes the shade from clear to black over the first ten, the
       // turn lands near full dark at step ten, then the shade clears.
-      float tmp = (this.SnapRotatingFade) / 10.0f;
-      this.SnapRotatingShade.GetComponent<MeshRenderer>().material.color = new Color(0, 0, 0, Mathf.PingPong(tmp, 1));
+      this.SnapRotatingShade.GetComponent<MeshRenderer>().material.color = new Color(0, 0, 0, Mathf.PingPong(this.SnapRotatingFade / 10.0f, 1));
       this.SnapRotatingFade++;
       if (this.SnapRotatingFade == 10) {
         cameraRotTransform.eulerAngles += new Vector3(0, this.SnapRotatingDir, 0);
@@ -208,19 +207,19 @@ public class MovementController : MonoBehaviour, SimpleMessageController.ISimple
     if (forward == 0 && strafe == 0) {
       // Directions are re-read from the head only while the stick is idle, so looking around
       // mid-push does not steer; both are flattened to the ground plane.
-      Quaternion orientation = Quaternion.LookRotation(new Vector3(cameraTransform.forward.x, 0, cameraTransform.forward.z));
-      Quaternion orientation2 = Quaternion.LookRotation(new Vector3(cameraTransform.right.x, 0, cameraTransform.right.z));
-      this.movementForward = orientation * Vector3.forward;
-      this.movementRight = orientation2 * Vector3.forward;
+      Quaternion forwardOrientation = Quaternion.LookRotation(new Vector3(cameraTransform.forward.x, 0, cameraTransform.forward.z));
+      Quaternion rightOrientation = Quaternion.LookRotation(new Vector3(cameraTransform.right.x, 0, cameraTransform.right.z));
+      this.movementForward = forwardOrientation * Vector3.forward;
+      this.movementRight = rightOrientation * Vector3.forward;
     }
     
     // Real head movement since the last step, rotated into world space by the rig, plus stick
     // input of 1/150 per step at full deflection.
-    Vector3 newloc = (cameraRotTransform.rotation * (cameraTransform.localPosition - this.deltaPos.Value)) + this.movementForward * forward / -150f + this.movementRight * strafe / 150;
-    this.deltaPos = cameraTransform.localPosition;
+    Vector3 delta = (cameraRotTransform.rotation * (cameraTransform.localPosition - this.lastHeadPos.Value)) + this.movementForward * forward / -150f + this.movementRight * strafe / 150;
+    this.lastHeadPos = cameraTransform.localPosition;
 
-    float posX = newloc.x;
-    float posZ = newloc.z;
+    float posX = delta.x;
+    float posZ = delta.z;
 
     // Collisions
     bool blocked = false;
